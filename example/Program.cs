@@ -12,67 +12,47 @@ public static class Program {
 		SetFolders(Path.GetFullPath("Persistent"));
 		var slimer = BuildSlime("Slime");
 		slimer.velocityDecay = 0.95f;
-		slimer.physicsSpeed = 1.5f;
 		slimer.childScale = 0.5f;
-		slimer.allowChild3dRotation = true;
 		slimer.PointLight.intensity = 1.2f;
-		var jelly = slimer.GetComponent<MeshRenderer>().materials[0];
-		jelly.color = new Color(0.2f, 0.8f, 0.4f, 0.9f);
-		jelly.mainTexture = Resources.Load<Texture>("Textures/Swirl");
-		jelly.SetTexture("_BumpMap", Resources.Load<Texture>("Textures/Bumps"));
-		jelly.SetFloat("_Glossiness", 0.7f);
-		var glitter = slimer.GetComponent<MeshRenderer>().materials[1];
-		glitter.color = new Color(1f, 0.8f, 0f);
-		glitter.EnableKeyword("_EMISSION");
 		slimer.audioSlimeMove.pitch = 1.3f;
+		var materials = slimer.GetComponent<MeshRenderer>().materials;
+		materials[0].color = new Color(0.2f, 0.8f, 0.4f, 0.9f);
+		materials[0].mainTexture = Resources.Load<Texture>("Textures/Swirl");
+		materials[1].color = new Color(1f, 0.8f, 0f);
 
 		// The player saves the slime under a label.
 		var fname = SlimeStorage.CreateUserFname(args.Length > 0 ? args[0] : "My slime");
 		SlimeStorage.Save(SlimeStorage.GetPersistentFname(fname), slimer);
-		Console.WriteLine("Saved: " + SlimeStorage.GetPersistentFname(fname));
-		Console.WriteLine("Label: " + Slimer.GetSlimeLabel(fname));
+		Console.WriteLine("Saved " + fname + ", label: " + Slimer.GetSlimeLabel(fname));
 
 		// The shop lists it as the player's own slime, free, with the player's credits (none).
 		var loaded = BuildSlime("Loaded slime");
-		var listButton = BuildListButton();
-		var entry = new SlimeUIElement(fname, listButton, new Texture2D(2, 2, TextureFormat.ARGB32, false), 0);
+		var button = BuildListButton();
+		var entry = new SlimeUIElement(fname, button, new Texture2D(2, 2, TextureFormat.ARGB32, false), 0);
 		entry.AddSelectAction(() => {
 			SlimeStorage.Load(fname, loaded);
 			entry.Use();
 		});
-		entry.SetDeletionAllowed(true);
 		entry.SetDisplay(0);
-		Console.WriteLine("Entry: label '" + GameUtils.FindDeepChild(listButton, "SlimeLabel").GetComponent<Text>().text
-			+ "', price " + GameUtils.FindDeepChild(listButton, "PriceText").GetComponent<Text>().text
-			+ ", purchased " + entry.IsPurchased + ", new " + entry.IsNew
-			+ ", locked " + GameUtils.FindDeepChild(listButton, "LockedPanel").activeSelf
-			+ ", available " + GameUtils.FindDeepChild(listButton, "AvailablePanel").activeSelf);
+		Console.WriteLine("Entry: label " + GameUtils.FindDeepChild(button, "SlimeLabel").GetComponent<Text>().text
+			+ ", price " + GameUtils.FindDeepChild(button, "PriceText").GetComponent<Text>().text + ", purchased " + entry.IsPurchased
+			+ ", locked " + GameUtils.FindDeepChild(button, "LockedPanel").activeSelf + ", available " + GameUtils.FindDeepChild(button, "AvailablePanel").activeSelf);
 
 		// The player picks it; the engine then runs a few frames.
-		listButton.GetComponent<Button>().onClick.Invoke();
+		button.GetComponent<Button>().onClick.Invoke();
 		for (int i = 0; i < 3; i++) {
 			loaded.gameObject.SendMessage("Update");
 		}
-
-		Console.WriteLine("Loaded: velocityDecay " + loaded.velocityDecay + ", physicsSpeed " + loaded.physicsSpeed
-			+ ", movementSoundDecayDuration " + loaded.movementSoundDecayDuration + ", childScale " + loaded.childScale);
+		Console.WriteLine("Loaded: velocityDecay " + loaded.velocityDecay + ", childScale " + loaded.childScale
+			+ ", lights " + loaded.PointLight.intensity + " " + loaded.DirectionalLight.intensity + " " + loaded.childLight.intensity
+			+ ", clips " + loaded.audioSlimeMove.clip.name + " (pitch " + loaded.audioSlimeMove.pitch + ") " + loaded.audioSlimeStart.clip.name + " " + loaded.audioSlimeStop.clip.name);
 		foreach (var mat in loaded.GetComponent<MeshRenderer>().materials) {
-			Console.WriteLine("Material: " + mat.name + " " + mat.color + ", texture " + (mat.mainTexture == null ? "none" : mat.mainTexture.name)
-				+ ", emission " + mat.IsKeywordEnabled("_EMISSION"));
+			Console.WriteLine("Material: " + mat.name + " " + mat.color + (mat.mainTexture == null ? "" : ", texture " + mat.mainTexture.name));
 		}
-		Console.WriteLine("Lights: point " + loaded.PointLight.intensity + ", directional " + loaded.DirectionalLight.intensity
-			+ ", child " + loaded.childLight.intensity);
-		Console.WriteLine("Clips: " + loaded.audioSlimeMove.clip.name + " (pitch " + loaded.audioSlimeMove.pitch + "), "
-			+ loaded.audioSlimeStart.clip.name + ", " + loaded.audioSlimeStop.clip.name);
-		var count = 0;
+		Console.WriteLine("Children: " + loaded.transform.childCount + ", beads made: " + loaded.childCount);
 		for (int i = 0; i < loaded.transform.childCount; i++) {
-			var child = loaded.transform.GetChild(i);
-			if (child.name.StartsWith("Bead")) {
-				count++;
-				Console.WriteLine("Child " + child.name + " at " + child.position + ", material " + child.GetComponent<MeshRenderer>().material.name);
-			}
+			Console.WriteLine("Child: " + loaded.transform.GetChild(i).name + " at " + loaded.transform.GetChild(i).position);
 		}
-		Console.WriteLine("Children: " + count);
 	}
 
 	// The engine's folders: the game's assets beside the program, the player's files in persistent.

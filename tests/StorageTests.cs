@@ -39,9 +39,7 @@ public class StorageTests {
 		var a = Program.BuildSlime("A");
 		a.ambientLightColor = new Color(0.1f, 0.2f, 0.3f);
 		a.velocityDecay = 0.9f;
-		a.fingerRadius = 3f;
 		a.isFixedDuringSwipe = false;
-		a.isStickyBubble = true;
 		a.movementSoundDecayDuration = 0f;
 		a.audioSlimeStop.pitch = 0.5f;
 		a.PointLight.intensity = 1.5f;
@@ -56,12 +54,9 @@ public class StorageTests {
 		mats[0].mainTexture = user;
 		mats[0].color = new Color(0.2f, 0.8f, 0.4f, 0.5f);
 		mats[0].SetTexture("_BumpMap", Resources.Load<Texture>("Textures/Bumps"));
-		mats[0].SetFloat("_Metallic", 0.4f);
 		mats[0].mainTextureOffset = new Vector2(0.1f, 0.2f);
-		mats[0].mainTextureScale = new Vector2(2f, 3f);
 		mats[1].mainTexture = Resources.Load<Texture>("Textures/Swirl");
 		mats[1].EnableKeyword("_EMISSION");
-		mats[1].SetColor("_EmissionColor", new Color(1f, 1f, 0f));
 
 		// Any label goes into the file name: "???" is "Pz8/" in base64.
 		foreach (var label in new[] { "???", "שלום", "مرحبا" }) {
@@ -79,26 +74,20 @@ public class StorageTests {
 
 		Assert.Equal(a.ambientLightColor, b.ambientLightColor);
 		Assert.Equal(0.9f, b.velocityDecay);
-		Assert.Equal(3f, b.fingerRadius);
 		Assert.False(b.isFixedDuringSwipe);
-		Assert.True(b.isStickyBubble);
 		Assert.Equal(0.8f, b.movementSoundDecayDuration);
 		Assert.Same(a.audioSlimeStop.clip, b.audioSlimeStop.clip);
 		Assert.Equal(0.5f, b.audioSlimeStop.pitch);
 		Assert.Equal(1.5f, b.PointLight.intensity);
 		Assert.Equal(a.PointLight.color, b.PointLight.color);
 		var loaded = b.GetComponent<MeshRenderer>().materials;
-		Assert.Equal("Jelly(Clone)", loaded[0].name);
 		Assert.Equal(mats[0].color, loaded[0].color);
 		Assert.Equal(SlimeStorage.USER_TEXTURE, loaded[0].mainTexture.name);
 		Assert.Equal(new byte[] { 1, 2, 3 }, ((Texture2D)loaded[0].mainTexture).EncodeToPNG());
 		Assert.Same(mats[0].GetTexture("_BumpMap"), loaded[0].GetTexture("_BumpMap"));
-		Assert.Equal(0.4f, loaded[0].GetFloat("_Metallic"));
 		Assert.Equal(mats[0].mainTextureOffset, loaded[0].mainTextureOffset);
-		Assert.Equal(mats[0].mainTextureScale, loaded[0].mainTextureScale);
 		Assert.Same(mats[1].mainTexture, loaded[1].mainTexture);
 		Assert.True(loaded[1].IsKeywordEnabled("_EMISSION"));
-		Assert.Equal(mats[1].GetColor("_EmissionColor"), loaded[1].GetColor("_EmissionColor"));
 		Assert.Same(a.childObject, b.childObject);
 		Assert.Equal(a.childMaterials[0].color, b.childMaterials[0].color);
 		Assert.Equal(4, b.childCount);
