@@ -15,7 +15,6 @@ namespace UnityEngine {
 		byte[] image;
 		public TextureWrapMode wrapMode;
 
-		public Texture2D() { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { }
 
 		// The image is kept as given; EncodeToPNG gives it back.

@@ -17,7 +17,7 @@ public class ShopTests {
 	public void ListEntryShowsLabelPriceAndStateAndRunsItsActions() {
 		var button = Program.BuildListButton();
 		var name = SlimeStorage.CreateUserFname("שלום");
-		var icon = new Texture2D();
+		var icon = new Texture2D(2, 2, TextureFormat.ARGB32, false);
 		var entry = new SlimeUIElement(name, button, icon, 120);
 		Assert.Equal(name, button.name);
 		Assert.Same(icon, button.GetComponent<RawImage>().texture);
