@@ -311,6 +311,7 @@ public class SlimeStorage {
 			data.Read(version, 0, version.Length);
 		} catch (Exception ex) {
 			Debug.LogException(ex);
+			throw;
 		}
 		return version;
 	}

@@ -195,8 +195,8 @@ public class StorageTests {
 			Assert.Contains(text, Assert.Throws<SerializationException>(() => SlimeStorage.Load("Bad", b)).Message);
 		}
 		File.WriteAllBytes(path, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 1, 6, 0 });
-		var log = Logged(() => Assert.Throws<SerializationException>(() => SlimeStorage.Load("Bad", b)));
-		Assert.Contains("Illegal CutoutStorage file header", log);
+		// A wrong header is told as such, not as an unsupported version 0.0.0.
+		Assert.Equal("Illegal CutoutStorage file header", Assert.Throws<IOException>(() => SlimeStorage.Load("Bad", b)).Message);
 		Assert.ThrowsAny<IOException>(() => SlimeStorage.Load("Missing", b));
 	}
 }
