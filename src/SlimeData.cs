@@ -1,5 +1,5 @@
 using UnityEngine;
-using Running = System.Runtime.Serialization;
+using System.Runtime.Serialization;
 
 [System.Serializable]
 public class SlimeData {
@@ -217,8 +217,8 @@ public class SlimeData {
     /// 1.5 step must come first because the 1.6 step copies the lightType it sets. Saves older than
     /// 1.4 are only logged and still go through both steps.
     /// </summary>
-    [Running::OnDeserializedAttribute]
-    internal void OnDeserializingMethod(Running::StreamingContext context) {
+    [OnDeserialized]
+    internal void OnDeserialized(StreamingContext context) {
         Debug.Log("SlimeData version: " + SlimeStorage.VerToStr(version));
 
         if (IsBeforeVersion(1, 4)) {
