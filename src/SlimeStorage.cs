@@ -37,15 +37,15 @@ public class MaterialData {
 			mainTx = (mat.mainTexture == null) ? string.Empty : mat.mainTexture.name;
 			if (mainTx == SlimeStorage.USER_TEXTURE) {
 				// User-made textures need to be exported as PNG bytes.
-				var tmp = (Texture2D)mat.mainTexture;
-				userTexturePng = tmp.EncodeToPNG();
+				var userTexture = (Texture2D)mat.mainTexture;
+				userTexturePng = userTexture.EncodeToPNG();
 			}
-			var tmp2 = mat.GetTexture("_BumpMap");
-			normalTx = (tmp2 == null) ? string.Empty : tmp2.name;
-			var tmp3 = mat.GetTexture("_DetailAlbedoMap");
-			detailAlbedoTx = (tmp3 == null) ? string.Empty : tmp3.name;
-			var tmp4 = mat.GetTexture("_MetallicGlossMap");
-			metallicTx = (tmp4 == null) ? string.Empty : tmp4.name;
+			var normalMap = mat.GetTexture("_BumpMap");
+			normalTx = (normalMap == null) ? string.Empty : normalMap.name;
+			var detailAlbedoMap = mat.GetTexture("_DetailAlbedoMap");
+			detailAlbedoTx = (detailAlbedoMap == null) ? string.Empty : detailAlbedoMap.name;
+			var metallicMap = mat.GetTexture("_MetallicGlossMap");
+			metallicTx = (metallicMap == null) ? string.Empty : metallicMap.name;
 			metallic = mat.GetFloat("_Metallic");
 			smoothness = mat.GetFloat("_GlossMapScale");
 			smoothnessMetallic = mat.GetFloat("_Glossiness");
@@ -78,39 +78,39 @@ public class MaterialData {
 		if (string.IsNullOrEmpty(txname)) {
 			return null;
 		}
-		Texture tmp = null;
+		Texture texture = null;
 		if (Slimer.renderQuality != RenderQuality.High) {
-			tmp = Resources.Load<Texture>("Textures-Low/" + txname);
+			texture = Resources.Load<Texture>("Textures-Low/" + txname);
 		}
-		if (tmp == null) {
+		if (texture == null) {
 			// Load from High resource folder whenever we don't want to use Low or
 			// the Low Texture didn't exist.
-			tmp = Resources.Load<Texture>("Textures/" + txname);
+			texture = Resources.Load<Texture>("Textures/" + txname);
 		}
-		return tmp;
+		return texture;
 	}
 
 	public void Apply(Material mat) {
 		mat.color = color;
 		// Emission color also needs to be changed; the shader doesn't take mat.color for this.
-		mat.SetColor("_EmisColor", (Color)color);
+		mat.SetColor("_EmisColor", color);
 		if (userTexturePng != null) {
-			var tmp = new Texture2D(2, 2, TextureFormat.ARGB32, false);
-			tmp.LoadImage(userTexturePng);
-			tmp.wrapMode = TextureWrapMode.Clamp;
-			tmp.name = mainTx;
-			tmp.Apply();
-			mat.mainTexture = tmp;
+			var userTexture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+			userTexture.LoadImage(userTexturePng);
+			userTexture.wrapMode = TextureWrapMode.Clamp;
+			userTexture.name = mainTx;
+			userTexture.Apply();
+			mat.mainTexture = userTexture;
 		} else {
 			mat.mainTexture = (mainTx == string.Empty) ? null : LoadTexture(mainTx);
 		}
 		mat.SetTexture("_BumpMap", LoadTexture(normalTx));
-		var tmp2 = LoadTexture(detailAlbedoTx);
-		mat.SetTexture("_DetailAlbedoMap", tmp2);
-		SetKeyword(mat, "_DETAIL_MULX2", tmp2 != null);
-		var tmp3 = LoadTexture(metallicTx);
-		mat.SetTexture("_MetallicGlossMap", tmp3);
-		SetKeyword(mat, "_METALLICGLOSSMAP", tmp3 != null);
+		var detailAlbedoMap = LoadTexture(detailAlbedoTx);
+		mat.SetTexture("_DetailAlbedoMap", detailAlbedoMap);
+		SetKeyword(mat, "_DETAIL_MULX2", detailAlbedoMap != null);
+		var metallicMap = LoadTexture(metallicTx);
+		mat.SetTexture("_MetallicGlossMap", metallicMap);
+		SetKeyword(mat, "_METALLICGLOSSMAP", metallicMap != null);
 		mat.SetFloat("_Metallic", metallic);
 		mat.SetFloat("_Shininess", smoothness);
 		mat.SetFloat("_GlossMapScale", smoothness);
