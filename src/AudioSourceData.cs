@@ -15,7 +15,7 @@ public class AudioSourceData {
 
     public void Apply(AudioSource audioSrc) {
         // Only the clip name is saved, so the clip must exist under Resources/Audio by that name.
-        audioSrc.clip = Resources.Load<AudioClip>("Audio/" + clipName);
+        audioSrc.clip = Resources.Load<AudioClip>(SlimeStorage.AUDIO_PATH + clipName);
         audioSrc.pitch = pitch;
     }
 }

@@ -186,7 +186,7 @@ public class SlimeData {
 
     public void ApplyChildren(Slimer slime) {
         // The cleaned name must match an asset under Resources/Meshes.
-        slime.childObject = childObject == string.Empty ? null : Resources.Load<GameObject>("Meshes/" + childObject);
+        slime.childObject = childObject == string.Empty ? null : Resources.Load<GameObject>(SlimeStorage.MESH_PATH + childObject);
 
         slime.childMaterials = null;
         if (childMaterials != null) {

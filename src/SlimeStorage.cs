@@ -80,12 +80,12 @@ public class MaterialData {
 		}
 		Texture texture = null;
 		if (Slimer.renderQuality != RenderQuality.High) {
-			texture = Resources.Load<Texture>("Textures-Low/" + txname);
+			texture = Resources.Load<Texture>(SlimeStorage.TEXTURE_LOW_PATH + txname);
 		}
 		if (texture == null) {
 			// Load from High resource folder whenever we don't want to use Low or
 			// the Low Texture didn't exist.
-			texture = Resources.Load<Texture>("Textures/" + txname);
+			texture = Resources.Load<Texture>(SlimeStorage.TEXTURE_PATH + txname);
 		}
 		return texture;
 	}
