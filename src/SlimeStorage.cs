@@ -185,8 +185,8 @@ public class LightData {
 		} else if (this.lightType == LightType.Directional && l.type == LightType.Point) {
 			// Convert light to a point light.
 			// r=4, min 0.5
-			var pos = l.transform.position.magnitude;
-			float distCorr = Mathf.Max(pos, 0.1f) / 4;
+			var dist = l.transform.position.magnitude;
+			float distCorr = Mathf.Max(dist, 0.1f) / 4;
 			l.intensity = Mathf.Max(0.5f, lightIntensity * distCorr);
 		} else {
 			Debug.LogError("Unsupported light types: (lightType=" + lightType + ", l.type=" + l.type);
@@ -240,9 +240,9 @@ public class SlimeStorage {
 
 	public static string GetSortableFilename(string prefix, string suffix = "") {
 		// Get the timestamp of Jan 1st 2100 at UTC.
-		var jan1_2099 = new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		var jan1_2100 = new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		// Number of seconds left until Jan 1st 2100, so newer names sort first.
-		long secsFromFuture = (long)(jan1_2099 - DateTime.UtcNow).TotalSeconds;
+		long secsFromFuture = (long)(jan1_2100 - DateTime.UtcNow).TotalSeconds;
 		var ret = prefix + secsFromFuture;
 		if (suffix != string.Empty) {
 			ret += suffix;
