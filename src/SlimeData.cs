@@ -101,8 +101,7 @@ public class SlimeData {
             lightData = null;
         }
 
-        Material mat1 = slime.GetComponent<MeshRenderer>().material;
-        slimeMat1 = new MaterialData(mat1);
+        slimeMat1 = new MaterialData(slime.GetComponent<MeshRenderer>().material);
         // Only the first two materials are kept; any further slots are not saved.
         slimeMat2 = slime.GetComponent<MeshRenderer>().materials.Length > 1 ? new MaterialData(slime.GetComponent<MeshRenderer>().materials[1]) : null;
 
